@@ -220,7 +220,8 @@ namespace Validize {
 				propertyName = propertyBinding.Path.Path.Substring(index + 1);
 				ownerBinding.Path = new PropertyPath(propertyBinding.Path.Path.Substring(0, index));
 			}
-			if (string.IsNullOrEmpty(propertyBinding.ElementName)) {
+			// a null Source would bind to null explicitly rather than to the DataContext
+			if (string.IsNullOrEmpty(propertyBinding.ElementName) && propertyBinding.Source != null) {
 				ownerBinding.Source = propertyBinding.Source;
 			}
 			ownerBinding.UpdateSourceExceptionFilter = null;
