@@ -23,6 +23,11 @@ namespace Validize {
 																												typeof(Validizor),
 																												new FrameworkPropertyMetadata(null, OnSourceChanged));
 
+		public static readonly DependencyProperty SourceOverrideProperty = DependencyProperty.Register("SourceOverride",
+																												typeof(SourceOverrideType),
+																												typeof(Validizor),
+																												new FrameworkPropertyMetadata(null, OnSourceOverrideChanged));
+
 		static readonly DependencyProperty OwnerObjectProperty = DependencyProperty.RegisterAttached("OwnerObject",
 																													typeof(object),
 																													typeof(Validizor),
@@ -37,7 +42,6 @@ namespace Validize {
 		ValidationSpecificationSource specificationSource = ValidationSpecificationSource.Both;
 
 		string ruleset;
-		SourceOverrideType sourceOverride;
 
 		bool objectValidation;
 
@@ -98,8 +102,8 @@ namespace Validize {
 		/// useful when data-binding as one-time, since any changes to the source object's owner will be missed.
 		/// </summary>
 		public SourceOverrideType SourceOverride {
-			get { return sourceOverride; }
-			set { sourceOverride = value; }
+			get { return (SourceOverrideType)GetValue(SourceOverrideProperty); }
+			set { SetValue(SourceOverrideProperty, value); }
 		}
 
 		static void OnSourceOverrideChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args) {
