@@ -24,6 +24,7 @@ namespace ValidizorExample.Tests {
 
         [Theory]
         [InlineData(HairStyles.Bald, "Brown", 0, "A Bald hair style must have a Hair Color of \"None\" and a Hair Count of 0.")]
+        [InlineData(HairStyles.Bald, "None", 5, "A Bald hair style must have a Hair Color of \"None\" and a Hair Count of 0.")]
         [InlineData(HairStyles.Long, "Purple", 100000, "Hair Color must be one of the Hair Color names, such as None, Brown or Blond.")]
         public void BrokenRuleGivesItsMessage(HairStyles style, string color, int count, string message) {
             Assert.Equal(new[] { message }, ValidatePerson(style, color, count));
