@@ -24,15 +24,12 @@ namespace Microsoft.Practices.EnterpriseLibrary.Validation.Integration {
 	}
 
 	public class ValueConvertEventArgs : EventArgs {
-		public ValueConvertEventArgs(object valueToConvert, Type targetType) {
+		public ValueConvertEventArgs(object valueToConvert) {
 			ValueToConvert = valueToConvert;
 			ConvertedValue = valueToConvert;
-			TargetType = targetType;
 		}
 
 		public object ValueToConvert { get; private set; }
-
-		public Type TargetType { get; private set; }
 
 		public object ConvertedValue { get; set; }
 
@@ -71,7 +68,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Validation.Integration {
 			value = rawValue;
 			valueAccessFailureMessage = null;
 			if (proxy.ProvidesCustomValueConversion) {
-				var e = new ValueConvertEventArgs(rawValue, propertyType);
+				var e = new ValueConvertEventArgs(rawValue);
 				proxy.PerformCustomValueConversion(e);
 				value = e.ConvertedValue;
 				valueAccessFailureMessage = e.ConversionErrorMessage;
