@@ -287,8 +287,8 @@ namespace Validize {
 		}
 
 		private void ValidateObject(object newValue) {
-			Validator validator;
-			switch (specificationSource) {
+			Validator validator = null;
+			if (newValue != null) switch (specificationSource) {
 				case ValidationSpecificationSource.Attributes:
 				validator = ValidationFactory.CreateValidatorFromAttributes(newValue.GetType(), ruleset);
 				break;
