@@ -18,7 +18,8 @@ namespace Microsoft.Practices.EnterpriseLibrary.Validation {
 	}
 
 	public class ValidationResult {
-		public ValidationResult(string message) {
+		// target, key, tag and validator describe where the result came from; nothing here reads them
+		public ValidationResult(string message, object target, string key, string tag, Validator validator) {
 			Message = message;
 		}
 
@@ -88,7 +89,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Validation {
 			if (valueAccess.GetValue(target, out value, out valueAccessFailureMessage)) {
 				valueValidator.DoValidate(value, results);
 			} else {
-				results.AddResult(new ValidationResult(valueAccessFailureMessage));
+				results.AddResult(new ValidationResult(valueAccessFailureMessage, target, null, null, this));
 			}
 		}
 

@@ -27,7 +27,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Validation.Validators {
 		internal override void DoValidate(object target, ValidationResults results) {
 			var name = target as string;
 			if (name == null || !Enum.IsDefined(enumType, name)) {
-				results.AddResult(new ValidationResult(message));
+				results.AddResult(new ValidationResult(message, target, null, null, this));
 			}
 		}
 

@@ -30,7 +30,7 @@ namespace MyBusinessObjects {
         [SelfValidation(Ruleset = "Default")]
         public void ValidateBald(ValidationResults results) {
             if (Style == HairStyles.Bald && (Color != HairColors.None.ToString() || Count != 0)) {
-                results.AddResult(new ValidationResult("A Bald hair style must have a Hair Color of \"None\" and a Hair Count of 0."));
+                results.AddResult(new ValidationResult("A Bald hair style must have a Hair Color of \"None\" and a Hair Count of 0.", this, null, null, null));
             }
         }
 
