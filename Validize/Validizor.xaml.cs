@@ -161,8 +161,8 @@ namespace Validize {
 			set {
 				if (!Enum.IsDefined(typeof(ValidationSpecificationSource), value)) {
 					Console.WriteLine("\"{0}\" is not a valid Validizor RuleSource and is being ignored. Valid RuleSource values are:", value);
-					foreach (var validStyle in Enum.GetNames(typeof(ValidationSpecificationSource))) {
-						Console.WriteLine(string.Format("   \"{0}\"", validStyle));
+					foreach (var validSource in Enum.GetNames(typeof(ValidationSpecificationSource))) {
+						Console.WriteLine(string.Format("   \"{0}\"", validSource));
 					}
 					return;
 				}
@@ -379,21 +379,21 @@ namespace Validize {
 				throw new ArgumentException("Unknown ValidationSpecificationSource value");
 			}
 			var results    = new ValidationResults();
-			var stringBlder = new StringBuilder();
+			var stringBuilder = new StringBuilder();
 			if (validator != null && list != null) {
 				var count = 0;
 				foreach (var obj in list) {
 					++count;
 					var validationResults = validator.Validate(obj);
 					if (!validationResults.IsValid) {
-						stringBlder.AppendFormat("{0} #{1}:{2}", title, count, Environment.NewLine);
-						stringBlder.AppendLine(FormatValidationResults(validationResults));
-						stringBlder.AppendLine();
+						stringBuilder.AppendFormat("{0} #{1}:{2}", title, count, Environment.NewLine);
+						stringBuilder.AppendLine(FormatValidationResults(validationResults));
+						stringBuilder.AppendLine();
 						results.AddAllResults(validationResults);
 					}
 				}
 			}
-			formattedResults = stringBlder.ToString();
+			formattedResults = stringBuilder.ToString();
 			return results;
 		}
 
@@ -407,14 +407,14 @@ namespace Validize {
 		/// A string containing the complete formatted validation rule results as a bulleted list
 		/// </returns>
 		public static string FormatValidationResults(ValidationResults validationResults) {
-			var stringBlder = new StringBuilder();
+			var stringBuilder = new StringBuilder();
 			foreach (var item in validationResults) {
-				stringBlder.AppendLine(string.Format("{0} {1}", '•', item.Message));
+				stringBuilder.AppendLine(string.Format("{0} {1}", '•', item.Message));
 			}
-			if (stringBlder.Length > 0) {
-				stringBlder.Remove(stringBlder.Length - Environment.NewLine.Length, Environment.NewLine.Length);
+			if (stringBuilder.Length > 0) {
+				stringBuilder.Remove(stringBuilder.Length - Environment.NewLine.Length, Environment.NewLine.Length);
 			}
-			return stringBlder.ToString();
+			return stringBuilder.ToString();
 		}
 
 		/// <summary>
@@ -438,11 +438,11 @@ namespace Validize {
 					distinctResults[key] = distinctResults[key] + 1;
 				}
 			}
-			var stringBlder = new StringBuilder();
+			var stringBuilder = new StringBuilder();
 			foreach (var item in distinctResults) {
-				stringBlder.AppendFormat("(x{0}) {1}{2}",  item.Value, item.Key, Environment.NewLine);
+				stringBuilder.AppendFormat("(x{0}) {1}{2}",  item.Value, item.Key, Environment.NewLine);
 			}
-			return stringBlder.ToString();
+			return stringBuilder.ToString();
 		}
 		#endregion
 
