@@ -162,7 +162,7 @@ namespace Validize {
 				if (!Enum.IsDefined(typeof(ValidationSpecificationSource), value)) {
 					Console.WriteLine("\"{0}\" is not a valid Validizor RuleSource and is being ignored. Valid RuleSource values are:", value);
 					foreach (var validSource in Enum.GetNames(typeof(ValidationSpecificationSource))) {
-						Console.WriteLine(string.Format("   \"{0}\"", validSource));
+						Console.WriteLine("   \"{0}\"", validSource);
 					}
 					return;
 				}
@@ -431,7 +431,7 @@ namespace Validize {
 		public static string FormatValidationResultsGrouped(ValidationResults validationResults) {
 			var distinctResults = new Dictionary<string, int>();
 			foreach (var item in validationResults) {
-				var key = item.Message.ToString();
+				var key = item.Message;
 				if (!distinctResults.ContainsKey(key)) {
 					distinctResults.Add(key, 1);
 				} else {

@@ -7,7 +7,7 @@ using Validize;
 using Microsoft.Samples.KMoore.WPFSamples.DateControls;
 
 namespace ValidizorExample {
-    public partial class Window1 : System.Windows.Window, System.Windows.Markup.IComponentConnector {
+    public partial class Window1 : System.Windows.Window {
         
         private List<Person> peopleList;
 
